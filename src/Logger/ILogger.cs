@@ -1,0 +1,9 @@
+namespace Torritix.SupportAssist.Client.Logger
+{
+    public interface ILogger
+    {
+        void Info(string message);
+
+        void Error(string message);
+    }
+}
