@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
-using Torritix.SupportAssist.Client.Agent.HardwareDiags;
 using Xunit;
 
 namespace Torritix.SupportAssist.Client.Agent.HardwareDiags.Tests
@@ -40,8 +39,7 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags.Tests
 
             public void WaitForLine(string text)
             {
-                var deadline = DateTime.UtcNow + Wait;
-                while (Lines.TryTake(out var line, deadline - DateTime.UtcNow))
+                while (Lines.TryTake(out var line, Wait))
                 {
                     if (line.Contains(text)) return;
                 }
