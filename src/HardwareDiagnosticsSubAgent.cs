@@ -20,6 +20,7 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags
         private static ILogger Logger = LogManager.GetLogger(typeof(HardwareDiagnosticsSubAgent));
         private Torritix.Client.Framework.Agent.Agent _agent;
         private AutoResetEvent _hwDiagsAgentAutoResetEvent = new AutoResetEvent(false);
+        private readonly object _hwDiagsAgentAutoResetEventLock = new object();
 
         public bool IsAgentStarted { get; set; }
 
@@ -44,7 +45,7 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags
 
             // Busy-waits with Thread.Yield until the agent thread reports started; the null check
             // ends the loop if a dispose path clears _agent meanwhile.
-            while ((_agent is not null) && (_agent.IsStarted == false))
+            while (_agent?.IsStarted == false)
             {
                 Thread.Yield();
             }
@@ -69,18 +70,22 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags
             // releases it.
             var signalStatus = _hwDiagsAgentAutoResetEvent.WaitOne();
             Logger.Info($"Exiting hardware diagnostics sub agent. signal staus:{signalStatus}");
-            // The event is disposed and nulled here, so later Set calls are skipped by their null
-            // checks.
-            _hwDiagsAgentAutoResetEvent.Dispose();
-            _hwDiagsAgentAutoResetEvent = null;
-            if (_agent is not null)
+            // The event is disposed and nulled under the lock, so a Set already under way finishes
+            // first and later Set calls are skipped by their null checks.
+            lock (_hwDiagsAgentAutoResetEventLock)
+            {
+                _hwDiagsAgentAutoResetEvent.Dispose();
+                _hwDiagsAgentAutoResetEvent = null;
+            }
+            // Taken and nulled in one step, so only one of this and DisposeAgent stops the agent.
+            var agent = Interlocked.Exchange(ref _agent, null);
+            if (agent is not null)
             {
                 // Stop before Dispose so the agent thread ends before its resources are released.
-                _agent.StopThread();
-                _agent.Dispose();
+                agent.StopThread();
+                agent.Dispose();
             }
             IsAgentStarted = false;
-            _agent = null;
         }
 
         /// <summary>
@@ -92,9 +97,12 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags
             // after the agent has stopped.
             return Task.Run(() =>
             {
-                if (_hwDiagsAgentAutoResetEvent is not null)
+                lock (_hwDiagsAgentAutoResetEventLock)
                 {
-                    _hwDiagsAgentAutoResetEvent.Set();
+                    if (_hwDiagsAgentAutoResetEvent is not null)
+                    {
+                        _hwDiagsAgentAutoResetEvent.Set();
+                    }
                 }
             });
         }
@@ -107,9 +115,9 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags
             // Not awaited, so the stop and dispose below can run before the waiting thread wakes;
             // WaitForSignal then finds _agent null and skips its own stop.
             this.SignalAgentToCloseAsync();
-            _agent?.StopThread();
-            _agent?.Dispose();
-            _agent = null;
+            var agent = Interlocked.Exchange(ref _agent, null);
+            agent?.StopThread();
+            agent?.Dispose();
         }
 
         /// <summary>
@@ -158,9 +166,12 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags
             // the shutdown.
             Task.Run(() =>
             {
-                if (_hwDiagsAgentAutoResetEvent is not null)
+                lock (_hwDiagsAgentAutoResetEventLock)
                 {
-                    _hwDiagsAgentAutoResetEvent.Set();
+                    if (_hwDiagsAgentAutoResetEvent is not null)
+                    {
+                        _hwDiagsAgentAutoResetEvent.Set();
+                    }
                 }
             });
         }
