@@ -65,7 +65,7 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags
         /// </summary>
         private void WaitForSignal()
         {
-            Logger.Info($"SupportAssist hardware diagnostics sub agent started, waiting for signal to exit");
+            Logger.Info("SupportAssist hardware diagnostics sub agent started, waiting for signal to exit");
             // Waits with no timeout, so only Set from SignalAgentToCloseAsync or the dispose event
             // releases it.
             var signalStatus = _hwDiagsAgentAutoResetEvent.WaitOne();
@@ -161,7 +161,7 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags
         /// <param name="e">Arguments to EventManager function calls</param>
         private void DisposeHardwareDiagsAgent(object sender, EventManagerArgs e)
         {
-            Logger.Info($"Hardware diagnostics agent disposed");
+            Logger.Info("Hardware diagnostics agent disposed");
             // Sets the event on another thread so the event callback returns without waiting on
             // the shutdown.
             Task.Run(() =>

@@ -61,7 +61,7 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags
             {
                 // Only the message is logged; the process then falls through to releasing the
                 // mutex and exits.
-                Logger.Error($"Error occured while running Hardware Diagnostics Sub Agent process. " + exception.Message);
+                Logger.Error($"Error occured while running Hardware Diagnostics Sub Agent process. {exception.Message}");
             }
         }
 
@@ -78,7 +78,7 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags
                 _hardwareDiagsAgent.DisposeAgent();
             }
             _hardwareDiagsAgent = null;
-            Logger.Error($"HardwareDiagnostics sub agent exited");
+            Logger.Error("HardwareDiagnostics sub agent exited");
         }
     }
 }
