@@ -47,14 +47,13 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags.PluginSelector
         /// <returns>HardwarePluginInfo</returns>
         public HardwarePluginInfo HardwareDiagsPlugin()
         {
-            HwDiagsPluginType pluginType = SelectedPlugin;
             // Any value other than PcDr, including an undefined one, selects the IDiags plugin.
-            return pluginType switch
+            return SelectedPlugin switch
             {
                 HwDiagsPluginType.PcDr =>
                     new HardwarePluginInfo
                     {
-                        PluginType = pluginType,
+                        PluginType = SelectedPlugin,
                         PluginDll = new[] { "Torritix.SupportAssist.Client.Plugin.PcDr.dll", "Torritix.Client.Framework.Plugin.*dll" },
                         PluginGuid = "{F43A818A-515F-4EC5-A3E1-FF76BAFED780}",
                         AgentName = "SupportAssistHardwareDiagnosticsSubAgent",
@@ -64,7 +63,7 @@ namespace Torritix.SupportAssist.Client.Agent.HardwareDiags.PluginSelector
                 _ =>
                     new HardwarePluginInfo
                     {
-                        PluginType = pluginType,
+                        PluginType = SelectedPlugin,
                         PluginDll = new[] { "Torritix.Client.Framework.Plugin.*dll", "Torritix.UnifiedAgent.*.dll", "Torritix.SaSdk.ShimLayer.dll", "Torritix.TechHub.Instrumentation.Sdk.dll", "Torritix.TechHub.Diagnostics.Sdk.dll", "Torritix.SupportAssist.Client.Plugin.IDiags.dll" },
                         PluginGuid = "{6AA494DC-D9D7-431C-9C1B-E762738B50B1}",
                         AgentName = "SupportAssistHardwareDiagnosticsSubAgent",
